@@ -231,6 +231,12 @@ namespace BorderDash
                 return;
             }
 
+            // X turns the safe area adjustment on and off.
+            if (Input.WasPressed(null, Buttons.X, Keys.X, out pi))
+            {
+                this.setSafeAreaState = !this.setSafeAreaState;
+            }
+
             if (Input.WasPressed(null, Buttons.Start, Keys.Space, out pi) ||
                 Input.WasPressed(null, Buttons.A, Keys.A, out pi))
             {

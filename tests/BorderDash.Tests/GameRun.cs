@@ -1,0 +1,146 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.GamerServices;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace BorderDash.Tests
+{
+    /// <summary>
+    /// Runs the game as Program does, under Xvfb, with a script stepped once per update: an int
+    /// waits that many updates, a Func&lt;bool&gt; waits until it is true, a nested script runs in
+    /// place. Keys are pressed on the X display with xdotool, so they reach the game through SDL.
+    /// Preferences and scores are kept in a folder of the run's own.
+    /// </summary>
+    public sealed class GameRun : IDisposable
+    {
+        public readonly BorderDash Game;
+        public readonly string DataFolder;
+        public int Frames;
+
+        public GameRun(string dataFolder = null)
+        {
+            DataFolder = dataFolder ?? Path.Combine(Path.GetTempPath(), "borderdash-" + Guid.NewGuid().ToString("N"));
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", DataFolder);
+            Guide.IsTrialMode = true;
+            Game = new BorderDash();
+        }
+
+        public void Play(IEnumerable script, int maxFrames = 3000)
+        {
+            Stack<IEnumerator> steps = new Stack<IEnumerator>();
+            steps.Push(script.GetEnumerator());
+            int wait = 0;
+            Func<bool> until = null;
+            Exception failure = null;
+
+            Game.Components.Add(new Driver(Game, delegate
+            {
+                if (++Frames > maxFrames)
+                    throw new TimeoutException("the script did not end in " + maxFrames + " updates");
+                if (wait > 0) { wait--; return; }
+                if (until != null && !until()) return;
+                until = null;
+                while (steps.Count > 0)
+                {
+                    if (!steps.Peek().MoveNext()) { steps.Pop(); continue; }
+                    object step = steps.Peek().Current;
+                    if (step is int) { wait = (int)step; return; }
+                    if (step is Func<bool>) { until = (Func<bool>)step; return; }
+                    steps.Push(((IEnumerable)step).GetEnumerator());
+                }
+                Game.Exit();
+            }, e => failure = e));
+            Game.Run();
+            if (failure != null)
+                System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(failure).Throw();
+        }
+
+        /// <summary>Holds a key down for a few updates, then lets it go.</summary>
+        public IEnumerable Press(string key, int hold = 3)
+        {
+            Xdotool("keydown", key);
+            yield return hold;
+            Xdotool("keyup", key);
+            yield return 3;
+        }
+
+        public IEnumerable Hold(string key)
+        {
+            Xdotool("keydown", key);
+            yield return 2;
+        }
+
+        public IEnumerable Release(string key)
+        {
+            Xdotool("keyup", key);
+            yield return 2;
+        }
+
+        public Func<bool> Until(Func<bool> condition)
+        {
+            return condition;
+        }
+
+        /// <summary>The script that waits for the title to finish loading the preferences.</summary>
+        public IEnumerable TitleReady()
+        {
+            yield return Until(() => Game.prefsLoaded);
+            yield return 2;
+        }
+
+        public XELibrary4.GameState State
+        {
+            get { return Game.gameManager.State; }
+        }
+
+        static void Xdotool(string action, string key)
+        {
+            using (Process p = Process.Start(new ProcessStartInfo("xdotool", action + " " + key) { UseShellExecute = false }))
+            {
+                p.WaitForExit();
+            }
+        }
+
+        // A disposed or finalized game leaves its GL context to be deleted by the next game, after
+        // its display is gone, which crashes Mesa: every finished game stays referenced instead.
+        static readonly List<BorderDash> finished = new List<BorderDash>();
+
+        public void Dispose()
+        {
+            finished.Add(Game);
+            Guide.IsTrialMode = true;
+        }
+
+        sealed class Driver : GameComponent
+        {
+            readonly Action step;
+            readonly Action<Exception> fail;
+
+            public Driver(Game game, Action step, Action<Exception> fail) : base(game)
+            {
+                this.step = step;
+                this.fail = fail;
+                UpdateOrder = int.MaxValue;
+            }
+
+            public override void Update(GameTime gameTime)
+            {
+                try
+                {
+                    step();
+                }
+                catch (Exception e)
+                {
+                    fail(e);
+                    Game.Exit();
+                }
+            }
+        }
+    }
+}
