@@ -31,6 +31,7 @@ namespace BorderDash
             : base(g, frSeq, frDelay, Vector2.One)
         {
             breakingBlocks = new List<BreakingBlock>();
+            Health = health;
             // The health bar and its back start at the same 350×40 rectangle at (465, 25).
             HealthBarRect = new Rectangle(465,25,350,40);
             HealthBarBackRect = new Rectangle(465, 25, 350, 40);

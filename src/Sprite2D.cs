@@ -335,9 +335,18 @@ namespace BorderDash
             indexBuffer.SetData<int>(indices);
         }
 
+        /// <summary>
+        /// Draws the quad from the buffers of the last update with the effect the caller has
+        /// applied; nothing before the first update.
+        /// </summary>
         public void draw()
         {
-            
+            if (vertexBuffer == null)
+                return;
+
+            graphics.GraphicsDevice.SetVertexBuffer(vertexBuffer);
+            graphics.GraphicsDevice.Indices = indexBuffer;
+            graphics.GraphicsDevice.DrawIndexedPrimitives(PrimitiveType.TriangleList, 0, 0, 2);
         }
 
         //setters
