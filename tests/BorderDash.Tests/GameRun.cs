@@ -94,6 +94,22 @@ namespace BorderDash.Tests
             yield return 2;
         }
 
+        /// <summary>The script from the title through the menu's Start Game into level 1.</summary>
+        public IEnumerable StartPlaying()
+        {
+            yield return TitleReady();
+            yield return Press("space");
+            yield return Press("space");
+            yield return Until(() => State is PlayingState);
+            // The player drops onto the ground.
+            yield return 20;
+        }
+
+        public PlayingState Playing
+        {
+            get { return (PlayingState)Game.PlayingState; }
+        }
+
         public XELibrary4.GameState State
         {
             get { return Game.gameManager.State; }
