@@ -22,6 +22,7 @@ namespace BorderDash.Tests
         public readonly BorderDash Game;
         public readonly string DataFolder;
         public int Frames;
+        readonly HashSet<string> held = new HashSet<string>();
 
         public GameRun(string dataFolder = null)
         {
@@ -64,22 +65,23 @@ namespace BorderDash.Tests
         /// <summary>Holds a key down for a few updates, then lets it go.</summary>
         public IEnumerable Press(string key, int hold = 3)
         {
-            Xdotool("keydown", key);
+            yield return Hold(key);
             yield return hold;
-            Xdotool("keyup", key);
-            yield return 3;
+            yield return Release(key);
         }
 
         public IEnumerable Hold(string key)
         {
+            held.Add(key);
             Xdotool("keydown", key);
-            yield return 2;
+            yield return 1;
         }
 
         public IEnumerable Release(string key)
         {
+            held.Remove(key);
             Xdotool("keyup", key);
-            yield return 2;
+            yield return 3;
         }
 
         public Func<bool> Until(Func<bool> condition)
@@ -129,6 +131,9 @@ namespace BorderDash.Tests
 
         public void Dispose()
         {
+            // A key left down by a failed script would reach the next test's game.
+            foreach (string key in held)
+                Xdotool("keyup", key);
             finished.Add(Game);
             Guide.IsTrialMode = true;
         }
