@@ -60,11 +60,6 @@ namespace XELibrary4
             get { return gamePads; }
         }
 
-        public bool ButtonHeld(PlayerIndex playerIndex, Buttons button)
-        {
-            return gamePads[(int)playerIndex].IsButtonDown(button);
-        }
-
         /// <summary>
         /// True when the button was pressed on the given pad (on any pad when playerIndex is null),
         /// or the key on the keyboard, which stands for player one. playerIndex tells who pressed.
