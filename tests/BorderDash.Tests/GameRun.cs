@@ -24,7 +24,7 @@ namespace BorderDash.Tests
         public int Frames;
         readonly HashSet<string> held = new HashSet<string>();
 
-        public GameRun(string dataFolder = null)
+        GameRun(string dataFolder)
         {
             DataFolder = dataFolder ?? Path.Combine(Path.GetTempPath(), "borderdash-" + Guid.NewGuid().ToString("N"));
             Environment.SetEnvironmentVariable("XDG_DATA_HOME", DataFolder);
@@ -32,7 +32,20 @@ namespace BorderDash.Tests
             Game = new BorderDash();
         }
 
-        public void Play(IEnumerable script, int maxFrames = 3000)
+        /// <summary>
+        /// Starts a game on the data folder given (a new one when null), plays the script through
+        /// and returns the data folder.
+        /// </summary>
+        public static string Run(Func<GameRun, IEnumerable> script, string dataFolder = null, int maxFrames = 3000)
+        {
+            using (GameRun run = new GameRun(dataFolder))
+            {
+                run.Play(script(run), maxFrames);
+                return run.DataFolder;
+            }
+        }
+
+        void Play(IEnumerable script, int maxFrames)
         {
             Stack<IEnumerator> steps = new Stack<IEnumerator>();
             steps.Push(script.GetEnumerator());

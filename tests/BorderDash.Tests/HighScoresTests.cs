@@ -35,37 +35,34 @@ namespace BorderDash.Tests
         [Fact]
         public void GameOverScrollsShowsCreditsUntilBAndAGoesToTheMenu()
         {
-            using (GameRun run = new GameRun())
+            GameRun.Run(Script);
+
+            IEnumerable Script(GameRun run)
             {
-                run.Play(Script());
-
-                IEnumerable Script()
+                yield return ToGameOver(run, 0, true);
+                GameOverState over = Assert.IsType<GameOverState>(run.State);
+                float hill = Field<Vector2[]>(over, "hillPos")[0].X;
+                float mountain = Field<Vector2[]>(over, "mountainPos")[0].X;
+                bool carMoved = false;
+                int frame = Field<int>(over, "frame");
+                for (int i = 0; i < 20; i++)
                 {
-                    yield return ToGameOver(run, 0, true);
-                    GameOverState over = Assert.IsType<GameOverState>(run.State);
-                    float hill = Field<Vector2[]>(over, "hillPos")[0].X;
-                    float mountain = Field<Vector2[]>(over, "mountainPos")[0].X;
-                    bool carMoved = false;
-                    int frame = Field<int>(over, "frame");
-                    for (int i = 0; i < 20; i++)
-                    {
-                        yield return 1;
-                        carMoved |= Field<int>(over, "frame") != frame;
-                    }
-                    Assert.NotEqual(hill, Field<Vector2[]>(over, "hillPos")[0].X);
-                    Assert.NotEqual(mountain, Field<Vector2[]>(over, "mountainPos")[0].X);
-                    Assert.True(carMoved);
-
-                    yield return run.Press("y");
-                    Assert.True(Field<bool>(over, "showCredits"));
-                    yield return run.Press("a");
-                    Assert.Same(over, run.State);
-                    yield return run.Press("b");
-                    Assert.False(Field<bool>(over, "showCredits"));
-                    Assert.Same(over, run.State);
-                    yield return run.Press("a");
-                    Assert.IsType<MainMenuState>(run.State);
+                    yield return 1;
+                    carMoved |= Field<int>(over, "frame") != frame;
                 }
+                Assert.NotEqual(hill, Field<Vector2[]>(over, "hillPos")[0].X);
+                Assert.NotEqual(mountain, Field<Vector2[]>(over, "mountainPos")[0].X);
+                Assert.True(carMoved);
+
+                yield return run.Press("y");
+                Assert.True(Field<bool>(over, "showCredits"));
+                yield return run.Press("a");
+                Assert.Same(over, run.State);
+                yield return run.Press("b");
+                Assert.False(Field<bool>(over, "showCredits"));
+                Assert.Same(over, run.State);
+                yield return run.Press("a");
+                Assert.IsType<MainMenuState>(run.State);
             }
         }
 
@@ -74,79 +71,66 @@ namespace BorderDash.Tests
         {
             string[] names = null;
             int[] scores = null;
-            string folder;
-            using (GameRun run = new GameRun())
-            {
-                folder = run.DataFolder;
-                run.Play(Script());
+            string folder = GameRun.Run(Script);
 
-                IEnumerable Script()
-                {
-                    yield return ToGameOver(run, 5, false);
-                    HighScoresState table = Assert.IsType<HighScoresState>(run.State);
-                    Assert.True(table.AlwaysDisplay);
-                    HighScoresState.HighScoreData entries = Table(table);
-                    Assert.Equal(Environment.UserName, entries.PlayerName[0]);
-                    Assert.Equal(5, entries.Score[0]);
-                    Assert.Equal(1, entries.Level[0]);
-                    Assert.Equal(0, Field<int>(table, "thisScore"));
-                    names = entries.PlayerName;
-                    scores = entries.Score;
-                    yield return run.Until(() => File.Exists(Path.Combine(run.DataFolder, "BorderDash", "highscores.lst")));
-                    yield return 10;
-                    yield return run.Press("Escape");
-                    Assert.IsType<GameOverState>(run.State);
-                }
+            IEnumerable Script(GameRun run)
+            {
+                yield return ToGameOver(run, 5, false);
+                HighScoresState table = Assert.IsType<HighScoresState>(run.State);
+                Assert.True(table.AlwaysDisplay);
+                HighScoresState.HighScoreData entries = Table(table);
+                Assert.Equal(Environment.UserName, entries.PlayerName[0]);
+                Assert.Equal(5, entries.Score[0]);
+                Assert.Equal(1, entries.Level[0]);
+                Assert.Equal(0, Field<int>(table, "thisScore"));
+                names = entries.PlayerName;
+                scores = entries.Score;
+                yield return run.Until(() => File.Exists(Path.Combine(run.DataFolder, "BorderDash", "highscores.lst")));
+                yield return 10;
+                yield return run.Press("Escape");
+                Assert.IsType<GameOverState>(run.State);
             }
-            using (GameRun next = new GameRun(folder))
-            {
-                next.Play(Script());
 
-                IEnumerable Script()
-                {
-                    yield return next.TitleReady();
-                    yield return next.Press("space");
-                    yield return next.Press("Down");
-                    yield return next.Press("space");
-                    HighScoresState table = Assert.IsType<HighScoresState>(next.State);
-                    yield return next.Until(() => Table(table).PlayerName != null);
-                    Assert.Equal(names, Table(table).PlayerName);
-                    Assert.Equal(scores, Table(table).Score);
-                }
+            GameRun.Run(Next, folder);
+
+            IEnumerable Next(GameRun next)
+            {
+                yield return next.TitleReady();
+                yield return next.Press("space");
+                yield return next.Press("Down");
+                yield return next.Press("space");
+                HighScoresState table = Assert.IsType<HighScoresState>(next.State);
+                yield return next.Until(() => Table(table).PlayerName != null);
+                Assert.Equal(names, Table(table).PlayerName);
+                Assert.Equal(scores, Table(table).Score);
             }
         }
 
         [Fact]
         public void AScoreEqualToARowGoesBelowItAndTheTableKeepsItsLength()
         {
-            using (GameRun run = new GameRun())
-            {
-                run.Play(Script());
+            GameRun.Run(Script);
 
-                IEnumerable Script()
-                {
-                    yield return ToGameOver(run, 2, false);
-                    HighScoresState.HighScoreData entries = Table(Assert.IsType<HighScoresState>(run.State));
-                    Assert.Equal(5, entries.Count);
-                    Assert.Equal(new[] { "Al", "Joe", "Dave", "Beth", Environment.UserName }, entries.PlayerName);
-                    Assert.Equal(new[] { 3, 2, 2, 2, 2 }, entries.Score);
-                }
+            IEnumerable Script(GameRun run)
+            {
+                yield return ToGameOver(run, 2, false);
+                HighScoresState.HighScoreData entries = Table(Assert.IsType<HighScoresState>(run.State));
+                Assert.Equal(5, entries.Count);
+                Assert.Equal(new[] { "Al", "Joe", "Dave", "Beth", Environment.UserName }, entries.PlayerName);
+                Assert.Equal(new[] { 3, 2, 2, 2, 2 }, entries.Score);
             }
         }
 
         [Fact]
         public void AScoreThatDoesNotRankLeavesTheGameOverScreen()
         {
-            using (GameRun run = new GameRun())
-            {
-                run.Play(Script());
+            GameRun.Run(Script);
 
-                IEnumerable Script()
-                {
-                    yield return ToGameOver(run, 0, false);
-                    Assert.IsType<GameOverState>(run.State);
-                    Assert.False(run.Game.HighScoresState.AlwaysDisplay);
-                }
+            IEnumerable Script(GameRun run)
+            {
+                yield return ToGameOver(run, 0, false);
+                Assert.IsType<GameOverState>(run.State);
+                Assert.False(run.Game.HighScoresState.AlwaysDisplay);
             }
         }
     }

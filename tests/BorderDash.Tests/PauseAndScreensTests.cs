@@ -10,138 +10,119 @@ namespace BorderDash.Tests
         [Fact]
         public void EscapePausesAndResumeOrBGoBackToTheGame()
         {
-            using (GameRun run = new GameRun())
-            {
-                run.Play(Script());
+            GameRun.Run(Script);
 
-                IEnumerable Script()
-                {
-                    yield return run.StartPlaying();
-                    Vector2 where = run.Playing.player.Position;
-                    yield return run.Press("Escape");
-                    Assert.IsType<PausedState>(run.State);
-                    yield return run.Press("Right", 10);
-                    Assert.Equal(where, run.Playing.player.Position);
-                    yield return run.Press("Return");
-                    Assert.IsType<PlayingState>(run.State);
-                    yield return run.Press("Escape");
-                    yield return run.Press("b");
-                    Assert.IsType<PlayingState>(run.State);
-                }
+            IEnumerable Script(GameRun run)
+            {
+                yield return run.StartPlaying();
+                Vector2 where = run.Playing.player.Position;
+                yield return run.Press("Escape");
+                Assert.IsType<PausedState>(run.State);
+                yield return run.Press("Right", 10);
+                Assert.Equal(where, run.Playing.player.Position);
+                yield return run.Press("Return");
+                Assert.IsType<PlayingState>(run.State);
+                yield return run.Press("Escape");
+                yield return run.Press("b");
+                Assert.IsType<PlayingState>(run.State);
             }
         }
 
         [Fact]
         public void VolumeLevelsWrapAndAreKeptAtExit()
         {
-            string folder;
-            using (GameRun run = new GameRun())
-            {
-                folder = run.DataFolder;
-                run.Play(Script());
+            string folder = GameRun.Run(Script);
 
-                IEnumerable Script()
-                {
-                    yield return run.StartPlaying();
-                    yield return run.Press("Escape");
-                    yield return run.Press("Down");
-                    for (int i = 0; i < 3; i++)
-                        yield return run.Press("Return");
-                    Assert.Equal(0, run.Game.musicVolume);
-                    Assert.Equal(0f, run.Game.sound.GetVolume("Music"));
-                    yield return run.Press("Down");
+            IEnumerable Script(GameRun run)
+            {
+                yield return run.StartPlaying();
+                yield return run.Press("Escape");
+                yield return run.Press("Down");
+                for (int i = 0; i < 3; i++)
                     yield return run.Press("Return");
-                    Assert.Equal(9, run.Game.sfxVolume);
-                    Assert.Equal(0.9f, run.Game.sound.GetVolume("Default"));
-                    // Exit, then quit from the title.
-                    yield return run.Press("Up");
-                    yield return run.Press("Up");
-                    yield return run.Press("Up");
-                    yield return run.Press("Return");
-                    Assert.IsType<TitleIntroState>(run.State);
-                    yield return run.Press("Escape");
-                }
+                Assert.Equal(0, run.Game.musicVolume);
+                Assert.Equal(0f, run.Game.sound.GetVolume("Music"));
+                yield return run.Press("Down");
+                yield return run.Press("Return");
+                Assert.Equal(9, run.Game.sfxVolume);
+                Assert.Equal(0.9f, run.Game.sound.GetVolume("Default"));
+                // Exit, then quit from the title.
+                yield return run.Press("Up");
+                yield return run.Press("Up");
+                yield return run.Press("Up");
+                yield return run.Press("Return");
+                Assert.IsType<TitleIntroState>(run.State);
+                yield return run.Press("Escape");
             }
-            using (GameRun next = new GameRun(folder))
-            {
-                next.Play(Script());
 
-                IEnumerable Script()
-                {
-                    yield return next.TitleReady();
-                    Assert.Equal(0, next.Game.musicVolume);
-                    Assert.Equal(9, next.Game.sfxVolume);
-                }
+            GameRun.Run(Next, folder);
+
+            IEnumerable Next(GameRun next)
+            {
+                yield return next.TitleReady();
+                Assert.Equal(0, next.Game.musicVolume);
+                Assert.Equal(9, next.Game.sfxVolume);
             }
         }
 
         [Fact]
         public void HelpStaysUntilB()
         {
-            using (GameRun run = new GameRun())
-            {
-                run.Play(Script());
+            GameRun.Run(Script);
 
-                IEnumerable Script()
-                {
-                    yield return run.StartPlaying();
-                    yield return run.Press("Escape");
-                    for (int i = 0; i < 3; i++)
-                        yield return run.Press("Down");
-                    yield return run.Press("Return");
-                    // While help shows, Up and Enter do nothing; B closes only the help.
-                    yield return run.Press("Up");
-                    yield return run.Press("Return");
-                    Assert.IsType<PausedState>(run.State);
-                    yield return run.Press("b");
-                    Assert.IsType<PausedState>(run.State);
-                    yield return run.Press("b");
-                    Assert.IsType<PlayingState>(run.State);
-                }
+            IEnumerable Script(GameRun run)
+            {
+                yield return run.StartPlaying();
+                yield return run.Press("Escape");
+                for (int i = 0; i < 3; i++)
+                    yield return run.Press("Down");
+                yield return run.Press("Return");
+                // While help shows, Up and Enter do nothing; B closes only the help.
+                yield return run.Press("Up");
+                yield return run.Press("Return");
+                Assert.IsType<PausedState>(run.State);
+                yield return run.Press("b");
+                Assert.IsType<PausedState>(run.State);
+                yield return run.Press("b");
+                Assert.IsType<PlayingState>(run.State);
             }
         }
 
         [Fact]
         public void PurchaseInTrialSaysToSignIntoLiveForAboutThreeSeconds()
         {
-            using (GameRun run = new GameRun())
-            {
-                run.Play(Script());
+            GameRun.Run(Script);
 
-                IEnumerable Script()
-                {
-                    yield return run.StartPlaying();
-                    yield return run.Press("Escape");
-                    for (int i = 0; i < 4; i++)
-                        yield return run.Press("Down");
-                    yield return run.Press("Return");
-                    Assert.True(run.Game.displayNotSignedin);
-                    Assert.False(run.Game.displayNotAllowed);
-                    Assert.True(run.Game.sound.IsPlaying("errorSound"));
-                    yield return 150;
-                    Assert.True(run.Game.displayNotSignedin);
-                    yield return 40;
-                    Assert.False(run.Game.displayNotSignedin);
-                    Assert.IsType<PausedState>(run.State);
-                }
+            IEnumerable Script(GameRun run)
+            {
+                yield return run.StartPlaying();
+                yield return run.Press("Escape");
+                for (int i = 0; i < 4; i++)
+                    yield return run.Press("Down");
+                yield return run.Press("Return");
+                Assert.True(run.Game.displayNotSignedin);
+                Assert.False(run.Game.displayNotAllowed);
+                Assert.True(run.Game.sound.IsPlaying("errorSound"));
+                yield return 150;
+                Assert.True(run.Game.displayNotSignedin);
+                yield return 40;
+                Assert.False(run.Game.displayNotSignedin);
+                Assert.IsType<PausedState>(run.State);
             }
         }
 
         [Fact]
         public void ExitFromThePauseMenuGoesToTheTitle()
         {
-            using (GameRun run = new GameRun())
-            {
-                run.Play(Script());
+            GameRun.Run(Script);
 
-                IEnumerable Script()
-                {
-                    yield return run.StartPlaying();
-                    yield return run.Press("Escape");
-                    yield return run.Press("Up");
-                    yield return run.Press("Return");
-                    Assert.IsType<TitleIntroState>(run.State);
-                }
+            IEnumerable Script(GameRun run)
+            {
+                yield return run.StartPlaying();
+                yield return run.Press("Escape");
+                yield return run.Press("Up");
+                yield return run.Press("Return");
+                Assert.IsType<TitleIntroState>(run.State);
             }
         }
 
@@ -157,38 +138,32 @@ namespace BorderDash.Tests
         [Fact]
         public void BuyScreenAFailsWithoutLiveAndBGoesToTheTitle()
         {
-            using (GameRun run = new GameRun())
-            {
-                run.Play(Script());
+            GameRun.Run(Script);
 
-                IEnumerable Script()
-                {
-                    yield return ToBuyScreen(run);
-                    Assert.False(run.Game.sound.IsPlaying("errorSound"));
-                    yield return run.Press("a");
-                    Assert.True(run.Game.sound.IsPlaying("errorSound"));
-                    Assert.IsType<BuyScreenState>(run.State);
-                    yield return run.Press("b");
-                    Assert.IsType<TitleIntroState>(run.State);
-                }
+            IEnumerable Script(GameRun run)
+            {
+                yield return ToBuyScreen(run);
+                Assert.False(run.Game.sound.IsPlaying("errorSound"));
+                yield return run.Press("a");
+                Assert.True(run.Game.sound.IsPlaying("errorSound"));
+                Assert.IsType<BuyScreenState>(run.State);
+                yield return run.Press("b");
+                Assert.IsType<TitleIntroState>(run.State);
             }
         }
 
         [Fact]
         public void BuyScreenPopsOnceTheGameIsBoughtAndPlayGoesOn()
         {
-            using (GameRun run = new GameRun())
-            {
-                run.Play(Script());
+            GameRun.Run(Script);
 
-                IEnumerable Script()
-                {
-                    yield return ToBuyScreen(run);
-                    Guide.IsTrialMode = false;
-                    yield return run.Until(() => run.State is PlayingState);
-                    yield return 2;
-                    Assert.True(run.Playing.bonusRound);
-                }
+            IEnumerable Script(GameRun run)
+            {
+                yield return ToBuyScreen(run);
+                Guide.IsTrialMode = false;
+                yield return run.Until(() => run.State is PlayingState);
+                yield return 2;
+                Assert.True(run.Playing.bonusRound);
             }
         }
     }

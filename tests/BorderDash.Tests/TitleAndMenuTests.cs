@@ -9,154 +9,133 @@ namespace BorderDash.Tests
         [Fact]
         public void TitleLoadsPrefsThenWaitsForStart()
         {
-            using (GameRun run = new GameRun())
-            {
-                bool loadingAtFirst = true;
-                run.Play(Script());
+            bool loadingAtFirst = true;
+            GameRun.Run(Script);
+            Assert.True(loadingAtFirst);
 
-                IEnumerable Script()
-                {
-                    loadingAtFirst = !run.Game.prefsLoaded;
-                    Assert.IsType<TitleIntroState>(run.State);
-                    yield return run.TitleReady();
-                    yield return 30;
-                    Assert.IsType<TitleIntroState>(run.State);
-                }
-                Assert.True(loadingAtFirst);
+            IEnumerable Script(GameRun run)
+            {
+                loadingAtFirst = !run.Game.prefsLoaded;
+                Assert.IsType<TitleIntroState>(run.State);
+                yield return run.TitleReady();
+                yield return 30;
+                Assert.IsType<TitleIntroState>(run.State);
             }
         }
 
         [Fact]
         public void SpaceOpensTheMenuWhichSlidesIn()
         {
-            using (GameRun run = new GameRun())
-            {
-                run.Play(Script());
+            GameRun.Run(Script);
 
-                IEnumerable Script()
-                {
-                    yield return run.TitleReady();
-                    yield return run.Press("space");
-                    MainMenuState menu = Assert.IsType<MainMenuState>(run.State);
-                    Assert.True(menu.enterMenu);
-                    Assert.True(menu.enterChangeTimer < 500);
-                    yield return 80;
-                    Assert.False(menu.enterMenu);
-                }
+            IEnumerable Script(GameRun run)
+            {
+                yield return run.TitleReady();
+                yield return run.Press("space");
+                MainMenuState menu = Assert.IsType<MainMenuState>(run.State);
+                Assert.True(menu.enterMenu);
+                Assert.True(menu.enterChangeTimer < 500);
+                yield return 80;
+                Assert.False(menu.enterMenu);
             }
         }
 
         [Fact]
         public void UpFromTheFirstEntryWrapsToExitAndDownComesBack()
         {
-            using (GameRun run = new GameRun())
-            {
-                run.Play(Script());
+            GameRun.Run(Script);
 
-                IEnumerable Script()
-                {
-                    yield return run.TitleReady();
-                    yield return run.Press("space");
-                    yield return run.Press("Up");
-                    yield return run.Press("Down");
-                    yield return run.Press("Up");
-                    // Exit is highlighted: choosing it goes back to the title.
-                    yield return run.Press("space");
-                    Assert.IsType<TitleIntroState>(run.State);
-                }
+            IEnumerable Script(GameRun run)
+            {
+                yield return run.TitleReady();
+                yield return run.Press("space");
+                yield return run.Press("Up");
+                yield return run.Press("Down");
+                yield return run.Press("Up");
+                // Exit is highlighted: choosing it goes back to the title.
+                yield return run.Press("space");
+                Assert.IsType<TitleIntroState>(run.State);
             }
         }
 
         [Fact]
         public void HighScoresShowsTheDefaultTableAndBGoesBack()
         {
-            using (GameRun run = new GameRun())
-            {
-                run.Play(Script());
+            GameRun.Run(Script);
 
-                IEnumerable Script()
-                {
-                    yield return run.TitleReady();
-                    yield return run.Press("space");
-                    yield return run.Press("Down");
-                    yield return run.Press("space");
-                    HighScoresState scores = Assert.IsType<HighScoresState>(run.State);
-                    yield return 10;
-                    Assert.Same(scores, run.State);
-                    Assert.True(scores.AlwaysDisplay);
-                    Assert.Equal(new[] { "Al", "Joe", "Dave", "Beth", "OOOOOOOOOOOOOOO" }, HighScoresTests.Table(scores).PlayerName);
-                    yield return run.Press("b");
-                    Assert.IsType<MainMenuState>(run.State);
-                }
+            IEnumerable Script(GameRun run)
+            {
+                yield return run.TitleReady();
+                yield return run.Press("space");
+                yield return run.Press("Down");
+                yield return run.Press("space");
+                HighScoresState scores = Assert.IsType<HighScoresState>(run.State);
+                yield return 10;
+                Assert.Same(scores, run.State);
+                Assert.True(scores.AlwaysDisplay);
+                Assert.Equal(new[] { "Al", "Joe", "Dave", "Beth", "OOOOOOOOOOOOOOO" }, HighScoresTests.Table(scores).PlayerName);
+                yield return run.Press("b");
+                Assert.IsType<MainMenuState>(run.State);
             }
         }
 
         [Fact]
         public void ExitAndEscapeInTheMenuGoBackToTheTitle()
         {
-            using (GameRun run = new GameRun())
-            {
-                run.Play(Script());
+            GameRun.Run(Script);
 
-                IEnumerable Script()
-                {
-                    yield return run.TitleReady();
-                    yield return run.Press("space");
-                    yield return run.Press("Down");
-                    yield return run.Press("Down");
-                    yield return run.Press("space");
-                    Assert.IsType<TitleIntroState>(run.State);
-                    yield return run.Press("space");
-                    Assert.IsType<MainMenuState>(run.State);
-                    yield return run.Press("Escape");
-                    Assert.IsType<TitleIntroState>(run.State);
-                }
+            IEnumerable Script(GameRun run)
+            {
+                yield return run.TitleReady();
+                yield return run.Press("space");
+                yield return run.Press("Down");
+                yield return run.Press("Down");
+                yield return run.Press("space");
+                Assert.IsType<TitleIntroState>(run.State);
+                yield return run.Press("space");
+                Assert.IsType<MainMenuState>(run.State);
+                yield return run.Press("Escape");
+                Assert.IsType<TitleIntroState>(run.State);
             }
         }
 
         [Fact]
         public void XOnTheTitleAdjustsTheSafeArea()
         {
-            using (GameRun run = new GameRun())
+            GameRun.Run(Script);
+
+            IEnumerable Script(GameRun run)
             {
-                run.Play(Script());
+                yield return run.TitleReady();
+                Rectangle start = run.Game.safeAreaRect;
+                yield return run.Press("Left");
+                Assert.Equal(start, run.Game.safeAreaRect);
 
-                IEnumerable Script()
-                {
-                    yield return run.TitleReady();
-                    Rectangle start = run.Game.safeAreaRect;
-                    yield return run.Press("Left");
-                    Assert.Equal(start, run.Game.safeAreaRect);
+                yield return run.Press("x");
+                yield return run.Press("Left");
+                yield return run.Press("Down");
+                Assert.Equal(new Rectangle(start.X - 1, start.Y + 1, start.Width + 2, start.Height - 2), run.Game.safeAreaRect);
 
-                    yield return run.Press("x");
-                    yield return run.Press("Left");
-                    yield return run.Press("Down");
-                    Assert.Equal(new Rectangle(start.X - 1, start.Y + 1, start.Width + 2, start.Height - 2), run.Game.safeAreaRect);
-
-                    yield return run.Press("x");
-                    yield return run.Press("Left");
-                    Assert.Equal(start.X - 1, run.Game.safeAreaRect.X);
-                    Assert.IsType<TitleIntroState>(run.State);
-                }
+                yield return run.Press("x");
+                yield return run.Press("Left");
+                Assert.Equal(start.X - 1, run.Game.safeAreaRect.X);
+                Assert.IsType<TitleIntroState>(run.State);
             }
         }
 
         [Fact]
         public void EscapeOnTheTitleEndsTheProgram()
         {
-            using (GameRun run = new GameRun())
-            {
-                bool scriptEnded = false;
-                run.Play(Script());
-                Assert.False(scriptEnded);
+            bool scriptEnded = false;
+            GameRun.Run(Script);
+            Assert.False(scriptEnded);
 
-                IEnumerable Script()
-                {
-                    yield return run.TitleReady();
-                    yield return run.Press("Escape");
-                    yield return 60;
-                    scriptEnded = true;
-                }
+            IEnumerable Script(GameRun run)
+            {
+                yield return run.TitleReady();
+                yield return run.Press("Escape");
+                yield return 60;
+                scriptEnded = true;
             }
         }
 
@@ -164,32 +143,25 @@ namespace BorderDash.Tests
         public void TheSafeAreaSetInOneRunIsThereInTheNext()
         {
             Rectangle set = Rectangle.Empty;
-            string folder;
-            using (GameRun first = new GameRun())
-            {
-                folder = first.DataFolder;
-                first.Play(Adjust());
+            string folder = GameRun.Run(Adjust);
 
-                IEnumerable Adjust()
-                {
-                    yield return first.TitleReady();
-                    yield return first.Press("x");
-                    yield return first.Press("Right");
-                    yield return first.Press("Up");
-                    set = first.Game.safeAreaRect;
-                    yield return first.Press("x");
-                }
+            IEnumerable Adjust(GameRun first)
+            {
+                yield return first.TitleReady();
+                yield return first.Press("x");
+                yield return first.Press("Right");
+                yield return first.Press("Up");
+                set = first.Game.safeAreaRect;
+                yield return first.Press("x");
             }
-            using (GameRun second = new GameRun(folder))
-            {
-                second.Play(Check());
 
-                IEnumerable Check()
-                {
-                    yield return second.TitleReady();
-                    Assert.Equal(set, second.Game.safeAreaRect);
-                    Assert.NotEqual(new Rectangle(0, 0, 1280, 720), set);
-                }
+            GameRun.Run(Check, folder);
+
+            IEnumerable Check(GameRun second)
+            {
+                yield return second.TitleReady();
+                Assert.Equal(set, second.Game.safeAreaRect);
+                Assert.NotEqual(new Rectangle(0, 0, 1280, 720), set);
             }
         }
     }
