@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.GamerServices;
 using Xunit;
 
@@ -22,7 +23,7 @@ namespace BorderDash.Tests
         public readonly BorderDash Game;
         public readonly string DataFolder;
         public int Frames;
-        readonly HashSet<string> held = new HashSet<string>();
+        readonly HashSet<Keys> held = new HashSet<Keys>();
 
         GameRun(string dataFolder)
         {
@@ -76,25 +77,30 @@ namespace BorderDash.Tests
         }
 
         /// <summary>Holds a key down for a few updates, then lets it go.</summary>
-        public IEnumerable Press(string key, int hold = 3)
+        public IEnumerable Press(Keys key, int hold = 3)
         {
             yield return Hold(key);
             yield return hold;
             yield return Release(key);
         }
 
-        public IEnumerable Hold(string key)
+        /// <summary>
+        /// Presses a key and waits until the game sees it: events are read once a frame, and a
+        /// slow frame runs several updates.
+        /// </summary>
+        public IEnumerable Hold(Keys key)
         {
             held.Add(key);
             Xdotool("keydown", key);
-            yield return 1;
+            yield return Until(() => Keyboard.GetState().IsKeyDown(key));
         }
 
-        public IEnumerable Release(string key)
+        public IEnumerable Release(Keys key)
         {
             held.Remove(key);
             Xdotool("keyup", key);
-            yield return 3;
+            yield return Until(() => Keyboard.GetState().IsKeyUp(key));
+            yield return 1;
         }
 
         public Func<bool> Until(Func<bool> condition)
@@ -113,8 +119,8 @@ namespace BorderDash.Tests
         public IEnumerable StartPlaying()
         {
             yield return TitleReady();
-            yield return Press("space");
-            yield return Press("space");
+            yield return Press(Keys.Space);
+            yield return Press(Keys.Space);
             yield return Until(() => State is PlayingState);
             // The player drops onto the ground.
             yield return 20;
@@ -130,9 +136,10 @@ namespace BorderDash.Tests
             get { return Game.gameManager.State; }
         }
 
-        static void Xdotool(string action, string key)
+        static void Xdotool(string action, Keys key)
         {
-            using (Process p = Process.Start(new ProcessStartInfo("xdotool", action + " " + key) { UseShellExecute = false }))
+            string name = key == Keys.Space ? "space" : key == Keys.Enter ? "Return" : key == Keys.LeftControl ? "Control_L" : key.ToString();
+            using (Process p = Process.Start(new ProcessStartInfo("xdotool", action + " " + (name.Length == 1 ? name.ToLower() : name)) { UseShellExecute = false }))
             {
                 p.WaitForExit();
             }
@@ -145,7 +152,7 @@ namespace BorderDash.Tests
         public void Dispose()
         {
             // A key left down by a failed script would reach the next test's game.
-            foreach (string key in held)
+            foreach (Keys key in held)
                 Xdotool("keyup", key);
             finished.Add(Game);
             Guide.IsTrialMode = true;

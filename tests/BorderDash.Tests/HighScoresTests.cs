@@ -3,6 +3,7 @@ using System.Collections;
 using System.IO;
 using System.Reflection;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.GamerServices;
 using Xunit;
 
@@ -54,14 +55,14 @@ namespace BorderDash.Tests
                 Assert.NotEqual(mountain, Field<Vector2[]>(over, "mountainPos")[0].X);
                 Assert.True(carMoved);
 
-                yield return run.Press("y");
+                yield return run.Press(Keys.Y);
                 Assert.True(Field<bool>(over, "showCredits"));
-                yield return run.Press("a");
+                yield return run.Press(Keys.A);
                 Assert.Same(over, run.State);
-                yield return run.Press("b");
+                yield return run.Press(Keys.B);
                 Assert.False(Field<bool>(over, "showCredits"));
                 Assert.Same(over, run.State);
-                yield return run.Press("a");
+                yield return run.Press(Keys.A);
                 Assert.IsType<MainMenuState>(run.State);
             }
         }
@@ -87,7 +88,7 @@ namespace BorderDash.Tests
                 scores = entries.Score;
                 yield return run.Until(() => File.Exists(Path.Combine(run.DataFolder, "BorderDash", "highscores.lst")));
                 yield return 10;
-                yield return run.Press("Escape");
+                yield return run.Press(Keys.Escape);
                 Assert.IsType<GameOverState>(run.State);
             }
 
@@ -96,9 +97,9 @@ namespace BorderDash.Tests
             IEnumerable Next(GameRun next)
             {
                 yield return next.TitleReady();
-                yield return next.Press("space");
-                yield return next.Press("Down");
-                yield return next.Press("space");
+                yield return next.Press(Keys.Space);
+                yield return next.Press(Keys.Down);
+                yield return next.Press(Keys.Space);
                 HighScoresState table = Assert.IsType<HighScoresState>(next.State);
                 yield return next.Until(() => Table(table).PlayerName != null);
                 Assert.Equal(names, Table(table).PlayerName);

@@ -1,5 +1,6 @@
 using System.Collections;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.GamerServices;
 using Xunit;
 
@@ -16,14 +17,14 @@ namespace BorderDash.Tests
             {
                 yield return run.StartPlaying();
                 Vector2 where = run.Playing.player.Position;
-                yield return run.Press("Escape");
+                yield return run.Press(Keys.Escape);
                 Assert.IsType<PausedState>(run.State);
-                yield return run.Press("Right", 10);
+                yield return run.Press(Keys.Right, 10);
                 Assert.Equal(where, run.Playing.player.Position);
-                yield return run.Press("Return");
+                yield return run.Press(Keys.Enter);
                 Assert.IsType<PlayingState>(run.State);
-                yield return run.Press("Escape");
-                yield return run.Press("b");
+                yield return run.Press(Keys.Escape);
+                yield return run.Press(Keys.B);
                 Assert.IsType<PlayingState>(run.State);
             }
         }
@@ -36,23 +37,23 @@ namespace BorderDash.Tests
             IEnumerable Script(GameRun run)
             {
                 yield return run.StartPlaying();
-                yield return run.Press("Escape");
-                yield return run.Press("Down");
+                yield return run.Press(Keys.Escape);
+                yield return run.Press(Keys.Down);
                 for (int i = 0; i < 3; i++)
-                    yield return run.Press("Return");
+                    yield return run.Press(Keys.Enter);
                 Assert.Equal(0, run.Game.musicVolume);
                 Assert.Equal(0f, run.Game.sound.GetVolume("Music"));
-                yield return run.Press("Down");
-                yield return run.Press("Return");
+                yield return run.Press(Keys.Down);
+                yield return run.Press(Keys.Enter);
                 Assert.Equal(9, run.Game.sfxVolume);
                 Assert.Equal(0.9f, run.Game.sound.GetVolume("Default"));
                 // Exit, then quit from the title.
-                yield return run.Press("Up");
-                yield return run.Press("Up");
-                yield return run.Press("Up");
-                yield return run.Press("Return");
+                yield return run.Press(Keys.Up);
+                yield return run.Press(Keys.Up);
+                yield return run.Press(Keys.Up);
+                yield return run.Press(Keys.Enter);
                 Assert.IsType<TitleIntroState>(run.State);
-                yield return run.Press("Escape");
+                yield return run.Press(Keys.Escape);
             }
 
             GameRun.Run(Next, folder);
@@ -73,17 +74,17 @@ namespace BorderDash.Tests
             IEnumerable Script(GameRun run)
             {
                 yield return run.StartPlaying();
-                yield return run.Press("Escape");
+                yield return run.Press(Keys.Escape);
                 for (int i = 0; i < 3; i++)
-                    yield return run.Press("Down");
-                yield return run.Press("Return");
+                    yield return run.Press(Keys.Down);
+                yield return run.Press(Keys.Enter);
                 // While help shows, Up and Enter do nothing; B closes only the help.
-                yield return run.Press("Up");
-                yield return run.Press("Return");
+                yield return run.Press(Keys.Up);
+                yield return run.Press(Keys.Enter);
                 Assert.IsType<PausedState>(run.State);
-                yield return run.Press("b");
+                yield return run.Press(Keys.B);
                 Assert.IsType<PausedState>(run.State);
-                yield return run.Press("b");
+                yield return run.Press(Keys.B);
                 Assert.IsType<PlayingState>(run.State);
             }
         }
@@ -96,10 +97,10 @@ namespace BorderDash.Tests
             IEnumerable Script(GameRun run)
             {
                 yield return run.StartPlaying();
-                yield return run.Press("Escape");
+                yield return run.Press(Keys.Escape);
                 for (int i = 0; i < 4; i++)
-                    yield return run.Press("Down");
-                yield return run.Press("Return");
+                    yield return run.Press(Keys.Down);
+                yield return run.Press(Keys.Enter);
                 Assert.True(run.Game.displayNotSignedin);
                 Assert.False(run.Game.displayNotAllowed);
                 Assert.True(run.Game.sound.IsPlaying("errorSound"));
@@ -119,9 +120,9 @@ namespace BorderDash.Tests
             IEnumerable Script(GameRun run)
             {
                 yield return run.StartPlaying();
-                yield return run.Press("Escape");
-                yield return run.Press("Up");
-                yield return run.Press("Return");
+                yield return run.Press(Keys.Escape);
+                yield return run.Press(Keys.Up);
+                yield return run.Press(Keys.Enter);
                 Assert.IsType<TitleIntroState>(run.State);
             }
         }
@@ -130,9 +131,9 @@ namespace BorderDash.Tests
         {
             yield return run.StartPlaying();
             run.Playing.player.PositionX = 97 * 48 - 50;
-            yield return run.Hold("Right");
+            yield return run.Hold(Keys.Right);
             yield return run.Until(() => run.State is BuyScreenState);
-            yield return run.Release("Right");
+            yield return run.Release(Keys.Right);
         }
 
         [Fact]
@@ -144,10 +145,10 @@ namespace BorderDash.Tests
             {
                 yield return ToBuyScreen(run);
                 Assert.False(run.Game.sound.IsPlaying("errorSound"));
-                yield return run.Press("a");
+                yield return run.Press(Keys.A);
                 Assert.True(run.Game.sound.IsPlaying("errorSound"));
                 Assert.IsType<BuyScreenState>(run.State);
-                yield return run.Press("b");
+                yield return run.Press(Keys.B);
                 Assert.IsType<TitleIntroState>(run.State);
             }
         }

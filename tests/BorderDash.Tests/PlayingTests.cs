@@ -1,5 +1,6 @@
 using System.Collections;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.GamerServices;
 using Xunit;
 
@@ -38,18 +39,18 @@ namespace BorderDash.Tests
                 yield return run.StartPlaying();
                 Player player = run.Playing.player;
                 float x = player.PositionX;
-                yield return run.Press("Right", 10);
+                yield return run.Press(Keys.Right, 10);
                 Assert.True(player.PositionX > x + 30);
                 Assert.Equal(FacingDirection.Right, player.Direction);
 
                 x = player.PositionX;
-                yield return run.Press("Left", 10);
+                yield return run.Press(Keys.Left, 10);
                 Assert.True(player.PositionX < x - 30);
                 Assert.Equal(FacingDirection.Left, player.Direction);
 
                 yield return 20;
                 float y = player.PositionY;
-                yield return run.Press("space");
+                yield return run.Press(Keys.Space);
                 Assert.True(player.PositionY < y - 30);
                 Assert.Equal((int)AnimationType.JumpLeft, player.AnimType);
             }
@@ -65,7 +66,7 @@ namespace BorderDash.Tests
                 yield return run.StartPlaying();
                 // Level 1 has a coin brick right above the player's start.
                 Assert.Equal(321, run.Playing.map.Map[9, 3]);
-                yield return run.Press("space");
+                yield return run.Press(Keys.Space);
                 yield return 20;
                 Assert.Equal(0, run.Playing.map.Map[9, 3]);
                 Assert.Equal(10, run.Playing.Score);
@@ -82,7 +83,7 @@ namespace BorderDash.Tests
             {
                 yield return run.StartPlaying();
                 Assert.Equal(377, run.Playing.coinMap.Map[12, 6]);
-                yield return run.Press("Right", 40);
+                yield return run.Press(Keys.Right, 40);
                 Assert.Equal(0, run.Playing.coinMap.Map[12, 6]);
                 Assert.Equal(0, run.Playing.coinMap.Map[12, 7]);
                 Assert.Equal(200, run.Playing.Score);
@@ -98,8 +99,8 @@ namespace BorderDash.Tests
             {
                 yield return run.StartPlaying();
                 Enemy enemy = run.Playing.enemies[0];
-                yield return run.Press("Right", 2);
-                yield return run.Press("Control_L");
+                yield return run.Press(Keys.Right, 2);
+                yield return run.Press(Keys.LeftControl);
                 Assert.NotEmpty(run.Playing.projectiles);
                 yield return run.Until(() => enemy.Health < 3);
                 Assert.Equal(2, enemy.Health);
@@ -155,7 +156,7 @@ namespace BorderDash.Tests
                 yield return run.StartPlaying();
                 Player player = run.Playing.player;
                 Vector2 start = player.Position;
-                yield return run.Press("Right", 20);
+                yield return run.Press(Keys.Right, 20);
                 player.NumGreenCards = 1;
                 player.IsCaught = true;
                 yield return 1;
@@ -181,7 +182,7 @@ namespace BorderDash.Tests
             {
                 yield return run.StartPlaying();
                 run.Playing.player.PositionX = 97 * 48 - 50;
-                yield return run.Press("Right", 20);
+                yield return run.Press(Keys.Right, 20);
                 Assert.Equal(GameStatuses.Win, run.Playing.status);
                 Assert.IsType<BuyScreenState>(run.State);
             }
@@ -197,7 +198,7 @@ namespace BorderDash.Tests
                 yield return run.StartPlaying();
                 Guide.IsTrialMode = false;
                 run.Playing.player.PositionX = 97 * 48 - 50;
-                yield return run.Press("Right", 20);
+                yield return run.Press(Keys.Right, 20);
                 Assert.True(run.Playing.bonusRound);
                 Assert.Empty(run.Playing.enemies);
                 Assert.IsType<PlayingState>(run.State);

@@ -1,5 +1,6 @@
 using System.Collections;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Input;
 using Xunit;
 
 namespace BorderDash.Tests
@@ -31,7 +32,7 @@ namespace BorderDash.Tests
             IEnumerable Script(GameRun run)
             {
                 yield return run.TitleReady();
-                yield return run.Press("space");
+                yield return run.Press(Keys.Space);
                 MainMenuState menu = Assert.IsType<MainMenuState>(run.State);
                 Assert.True(menu.enterMenu);
                 Assert.True(menu.enterChangeTimer < 500);
@@ -48,12 +49,12 @@ namespace BorderDash.Tests
             IEnumerable Script(GameRun run)
             {
                 yield return run.TitleReady();
-                yield return run.Press("space");
-                yield return run.Press("Up");
-                yield return run.Press("Down");
-                yield return run.Press("Up");
+                yield return run.Press(Keys.Space);
+                yield return run.Press(Keys.Up);
+                yield return run.Press(Keys.Down);
+                yield return run.Press(Keys.Up);
                 // Exit is highlighted: choosing it goes back to the title.
-                yield return run.Press("space");
+                yield return run.Press(Keys.Space);
                 Assert.IsType<TitleIntroState>(run.State);
             }
         }
@@ -66,15 +67,15 @@ namespace BorderDash.Tests
             IEnumerable Script(GameRun run)
             {
                 yield return run.TitleReady();
-                yield return run.Press("space");
-                yield return run.Press("Down");
-                yield return run.Press("space");
+                yield return run.Press(Keys.Space);
+                yield return run.Press(Keys.Down);
+                yield return run.Press(Keys.Space);
                 HighScoresState scores = Assert.IsType<HighScoresState>(run.State);
                 yield return 10;
                 Assert.Same(scores, run.State);
                 Assert.True(scores.AlwaysDisplay);
                 Assert.Equal(new[] { "Al", "Joe", "Dave", "Beth", "OOOOOOOOOOOOOOO" }, HighScoresTests.Table(scores).PlayerName);
-                yield return run.Press("b");
+                yield return run.Press(Keys.B);
                 Assert.IsType<MainMenuState>(run.State);
             }
         }
@@ -87,14 +88,14 @@ namespace BorderDash.Tests
             IEnumerable Script(GameRun run)
             {
                 yield return run.TitleReady();
-                yield return run.Press("space");
-                yield return run.Press("Down");
-                yield return run.Press("Down");
-                yield return run.Press("space");
+                yield return run.Press(Keys.Space);
+                yield return run.Press(Keys.Down);
+                yield return run.Press(Keys.Down);
+                yield return run.Press(Keys.Space);
                 Assert.IsType<TitleIntroState>(run.State);
-                yield return run.Press("space");
+                yield return run.Press(Keys.Space);
                 Assert.IsType<MainMenuState>(run.State);
-                yield return run.Press("Escape");
+                yield return run.Press(Keys.Escape);
                 Assert.IsType<TitleIntroState>(run.State);
             }
         }
@@ -108,16 +109,16 @@ namespace BorderDash.Tests
             {
                 yield return run.TitleReady();
                 Rectangle start = run.Game.safeAreaRect;
-                yield return run.Press("Left");
+                yield return run.Press(Keys.Left);
                 Assert.Equal(start, run.Game.safeAreaRect);
 
-                yield return run.Press("x");
-                yield return run.Press("Left");
-                yield return run.Press("Down");
+                yield return run.Press(Keys.X);
+                yield return run.Press(Keys.Left);
+                yield return run.Press(Keys.Down);
                 Assert.Equal(new Rectangle(start.X - 1, start.Y + 1, start.Width + 2, start.Height - 2), run.Game.safeAreaRect);
 
-                yield return run.Press("x");
-                yield return run.Press("Left");
+                yield return run.Press(Keys.X);
+                yield return run.Press(Keys.Left);
                 Assert.Equal(start.X - 1, run.Game.safeAreaRect.X);
                 Assert.IsType<TitleIntroState>(run.State);
             }
@@ -133,7 +134,7 @@ namespace BorderDash.Tests
             IEnumerable Script(GameRun run)
             {
                 yield return run.TitleReady();
-                yield return run.Press("Escape");
+                yield return run.Press(Keys.Escape);
                 yield return 60;
                 scriptEnded = true;
             }
@@ -148,11 +149,11 @@ namespace BorderDash.Tests
             IEnumerable Adjust(GameRun first)
             {
                 yield return first.TitleReady();
-                yield return first.Press("x");
-                yield return first.Press("Right");
-                yield return first.Press("Up");
+                yield return first.Press(Keys.X);
+                yield return first.Press(Keys.Right);
+                yield return first.Press(Keys.Up);
                 set = first.Game.safeAreaRect;
-                yield return first.Press("x");
+                yield return first.Press(Keys.X);
             }
 
             GameRun.Run(Check, folder);
