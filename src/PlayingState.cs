@@ -20,7 +20,7 @@ namespace BorderDash
     /// </summary>
     public sealed class PlayingState : BaseGameState, IPlayingState
     {
-        const int TILE = 48;
+        const int TILE = TileMap.TILE_SIZE;
         const float RUN_SPEED = 5.0f;
         const float JUMP_SPEED = -18.0f;
         const int FULL_HEALTH = 100;
