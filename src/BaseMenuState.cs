@@ -136,10 +136,10 @@ namespace BorderDash
             }
             #endregion
 
-            // Wraps the selection at both ends; one step past either end lands on the other end.
+            // Wraps the selection at both ends; a step past either end lands on the other end.
             if (selected < 0)
                 selected = Entries.Length - 1;
-            if (selected == Entries.Length)
+            if (selected >= Entries.Length)
                 selected = 0;
 
 

@@ -57,7 +57,7 @@ using XELibrary4;
 			//Mini-hills
 			hillPos = new Vector2[2]; hillPos[0] = new Vector2(0.0f, 462.0f); hillPos[1] = new Vector2(-1280.0f, 462.0f);
 			//Mountains
-			mountainPos = new Vector2[2]; mountainPos[0] = new Vector2(300.0f, 264.0f); mountainPos[1] = new Vector2(1580.0f, 264.0f);
+			mountainPos = new Vector2[2]; mountainPos[0] = new Vector2(300.0f, 264.0f); mountainPos[1] = new Vector2(-980.0f, 264.0f);
 
             base.Initialize();
         }

@@ -112,6 +112,7 @@ namespace BorderDash
 
         void storageDevice_SaveCompleted(object sender, FileActionCompletedEventArgs args)
         {
+            showWarning = false;
         }
 
         protected override void UnloadContent()
@@ -147,13 +148,13 @@ namespace BorderDash
 
             #region Signing in Logic
 
-            // While signing in, no other input or storage work runs; the Guide is reopened
-            // whenever it is not visible.
+            // While the sign-in screen is up, no other input or storage work runs. Once it has
+            // closed, signed in (SignedIn has ranked the score) or cancelled, the table goes on.
             if (signingIn == true)
             {               // if signing into LIVE
-                if (!Guide.IsVisible)   // if Xbox Logo has disappeared, then show the signing in screen
-                    Guide.ShowSignIn(1, false);     // ask them to sign in so they can save the high score
-                return;
+                if (Guide.IsVisible)   // the signing in screen is still up
+                    return;
+                signingIn = false;
             }
             #endregion
 
@@ -386,7 +387,6 @@ namespace BorderDash
                 SaveHighScore();
             }
             #endregion
-            showWarning = false;
         }
 
         public void SaveHighScore()

@@ -327,7 +327,12 @@ namespace BorderDash
 
         public void setBuffers()
         {
-            // New GPU buffers are allocated on every call, that is, once per update per sprite.
+            // New GPU buffers are allocated on every call, that is, once per update per sprite,
+            // and the old ones are released.
+            if (vertexBuffer != null)
+                vertexBuffer.Dispose();
+            if (indexBuffer != null)
+                indexBuffer.Dispose();
             vertexBuffer = new DynamicVertexBuffer(graphics.GraphicsDevice, typeof(VertexPositionTexture), vertices.Length, BufferUsage.None);
             indexBuffer = new DynamicIndexBuffer(graphics.GraphicsDevice, IndexElementSize.ThirtyTwoBits, indices.Length, BufferUsage.None);
 

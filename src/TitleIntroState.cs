@@ -94,7 +94,8 @@ namespace BorderDash
             if (this.prefsTimer == 0 && !OurGame.prefsAreLoading && !OurGame.prefsLoaded && OurGame.storageDevice != null && OurGame.storageDevice.IsReady)
             {
                 // The load runs on a pool thread so the title keeps drawing and flashing while
-                // storage is read.
+                // storage is read; it is marked as loading first, so it is queued only once.
+                OurGame.prefsAreLoading = true;
                 ThreadPool.QueueUserWorkItem(OurGame.loadPrefs);
             }
 
@@ -339,7 +340,7 @@ namespace BorderDash
 
                 RenderToSafeArea();
 
-                base.Update(gameTime);
+                base.Draw(gameTime);
 
                 return;
             }

@@ -108,6 +108,32 @@ namespace BorderDash.Tests
         }
 
         [Fact]
+        public void ARankingScoreWithNobodySignedInAsksForASignInThenIsSavedAndEscapeLeaves()
+        {
+            Gamer.SignedInGamers.Clear();
+            try
+            {
+                GameRun.Run(Script);
+            }
+            finally
+            {
+                if (Gamer.SignedInGamers.Count == 0)
+                    Guide.ShowSignIn(1, false);
+            }
+
+            IEnumerable Script(GameRun run)
+            {
+                yield return ToGameOver(run, 5, false);
+                HighScoresState table = Assert.IsType<HighScoresState>(run.State);
+                Assert.Single(Gamer.SignedInGamers);
+                Assert.Equal(5, Table(table).Score[0]);
+                yield return run.Until(() => File.Exists(Path.Combine(run.DataFolder, "BorderDash", "highscores.lst")));
+                yield return run.Press(Keys.Escape);
+                Assert.IsType<GameOverState>(run.State);
+            }
+        }
+
+        [Fact]
         public void AScoreEqualToARowGoesBelowItAndTheTableKeepsItsLength()
         {
             GameRun.Run(Script);

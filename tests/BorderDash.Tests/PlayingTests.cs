@@ -26,6 +26,14 @@ namespace BorderDash.Tests
                 Assert.NotEmpty(playing.map.BoundingRectangles);
                 Assert.NotEmpty(playing.coinMap.BoundingRectangles);
                 Assert.NotEmpty(playing.enemies);
+
+                // Each update gives a sprite new buffers and releases the old ones.
+                Microsoft.Xna.Framework.Graphics.DynamicVertexBuffer vertices = playing.player.VertexBuffer;
+                Microsoft.Xna.Framework.Graphics.DynamicIndexBuffer indices = playing.player.IndexBuffer;
+                yield return 1;
+                Assert.NotSame(vertices, playing.player.VertexBuffer);
+                Assert.True(vertices.IsDisposed);
+                Assert.True(indices.IsDisposed);
             }
         }
 

@@ -18,6 +18,11 @@ namespace BorderDash.Tests
             {
                 loadingAtFirst = !run.Game.prefsLoaded;
                 Assert.IsType<TitleIntroState>(run.State);
+                // On the update that queues the load, the title already counts it as loading,
+                // so the next update queues no second one.
+                TitleIntroState title = (TitleIntroState)run.Game.TitleIntroState;
+                yield return run.Until(() => HighScoresTests.Field<int>(title, "prefsTimer") == 0);
+                Assert.True(run.Game.prefsAreLoading || run.Game.prefsLoaded);
                 yield return run.TitleReady();
                 yield return 30;
                 Assert.IsType<TitleIntroState>(run.State);
