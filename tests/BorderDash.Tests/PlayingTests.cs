@@ -1,5 +1,6 @@
 using System.Collections;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.GamerServices;
 using Xunit;
@@ -28,8 +29,8 @@ namespace BorderDash.Tests
                 Assert.NotEmpty(playing.enemies);
 
                 // Each update gives a sprite new buffers and releases the old ones.
-                Microsoft.Xna.Framework.Graphics.DynamicVertexBuffer vertices = playing.player.VertexBuffer;
-                Microsoft.Xna.Framework.Graphics.DynamicIndexBuffer indices = playing.player.IndexBuffer;
+                DynamicVertexBuffer vertices = playing.player.VertexBuffer;
+                DynamicIndexBuffer indices = playing.player.IndexBuffer;
                 yield return 1;
                 Assert.NotSame(vertices, playing.player.VertexBuffer);
                 Assert.True(vertices.IsDisposed);
