@@ -164,16 +164,10 @@ namespace BorderDash
         {
             GraphicsDevice.SetRenderTarget(OurGame.screenTarget);
 
-            Vector2 origin = new Vector2(
-                ((GraphicsDevice.Viewport.Width - texture.Width) / 2),
-                (GraphicsDevice.Viewport.Height - texture.Height) / 2);
-
             Vector2 split = new Vector2(300, 300);
 
             OurGame.SpriteBatch.Begin();
             OurGame.SpriteBatch.Draw(texture, Vector2.Zero, Color.White);
-
-            Vector2 center = new Vector2(GraphicsDevice.Viewport.Width / 2, GraphicsDevice.Viewport.Height / 2);
 
             if (Entries != null)
             {

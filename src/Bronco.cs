@@ -87,7 +87,7 @@ namespace BorderDash
 
             cPos = this.PositionY;
 
-            this.VelocityY = this.VelocityY += this.Gravity;
+            this.VelocityY += this.Gravity;
 
             // apply y-motion
             this.PositionY += this.VelocityY;

@@ -38,7 +38,6 @@ namespace BorderDash
 
         protected override void LoadContent()
         {
-            GraphicsDevice device = GraphicsDevice; 
            
 
             // load the textures
@@ -84,7 +83,7 @@ namespace BorderDash
                 displayNotAllowed = false;
             }
 
-            int gamerIndex = (-1 );
+            int gamerIndex = -1;
 
             // No input is read while the Guide is shown, so presses made inside the Marketplace
             // overlay are not acted on here.
@@ -203,9 +202,9 @@ namespace BorderDash
             }
             else if (displayNotAllowed)
             {
-                float y = 1280 / 2 - OurGame.gameFont.MeasureString("Your profile is not allowed to purchase content.").X / 2;
+                x = 1280 / 2 - OurGame.gameFont.MeasureString("Your profile is not allowed to purchase content.").X / 2;
                 OurGame.SpriteBatch.DrawString(OurGame.gameFont, "Your profile is not allowed to purchase content.",
-                  new Vector2(y, 525), Color.Yellow);
+                  new Vector2(x, 525), Color.Yellow);
             }
 
 

@@ -102,7 +102,7 @@ namespace BorderDash
 
             cPos = this.PositionY;
 
-            this.VelocityY = this.VelocityY += this.Gravity;
+            this.VelocityY += this.Gravity;
 
             // apply y-motion
             this.PositionY += this.VelocityY;
@@ -163,9 +163,7 @@ namespace BorderDash
             {
                 damageCount = 0;
                 // reset their velocity
-                float xVel = this.startVel.X;
-                float yVel = this.startVel.Y;
-                this.Velocity = new Vector2(xVel, yVel); ;
+                this.Velocity = this.startVel;
             }
 
             return this.damageCount;

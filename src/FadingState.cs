@@ -189,9 +189,6 @@ namespace BorderDash
             Vector2 center, messageDimensions, messagePosition;
          
 
-            Viewport viewport = GraphicsDevice.Viewport;
-            Vector2 viewPortCenter = new Vector2(viewport.Width / 2, viewport.Height / 2);
-
 
 
             OurGame.SpriteBatch.Begin();
@@ -289,7 +286,6 @@ namespace BorderDash
             int pixelCount = width * height;
             Color[] pixels = new Color[pixelCount];
 
-            Random random = new Random();
             for (int x = 0; x < pixelCount; x++)
             {
                  pixels[x] = Color.White;

@@ -67,8 +67,6 @@ using XELibrary4;
         /// </summary>
         protected override void LoadContent() {
 
-            GraphicsDevice device = GraphicsDevice;
-
             // Load textures
             fixedCarTexture = Content.Load<Texture2D>(@"Textures\BroncoLoaded-Anim");
             cloudTexture = Content.Load<Texture2D>(@"Textures\SmallMoonClouds");

@@ -72,7 +72,6 @@ using Microsoft.Xna.Framework.Graphics;
             radius = blurRadius;
             amount = blurAmount;
 
-            kernel = null;
             kernel = new float[radius * 2 + 1];
 
             // Larger amount means a smaller sigma and a sharper falloff; radius 6 with amount 2
@@ -106,9 +105,7 @@ using Microsoft.Xna.Framework.Graphics;
         /// </summary>
         public void ComputeOffsets(float textureWidth, float textureHeight) {
 
-            offsetsHoriz = null;
             offsetsHoriz = new Vector2[radius * 2 + 1];
-            offsetsVert = null;
             offsetsVert = new Vector2[radius * 2 + 1];
 
             int index = 0;
@@ -141,7 +138,6 @@ using Microsoft.Xna.Framework.Graphics;
             }
 
             Texture2D outputTexture = null;
-            Rectangle sourceRect = new Rectangle(0, 0, srcTexture.Width, srcTexture.Height);
             Rectangle r1Rect = new Rectangle(0, 0, renderTarget1.Width, renderTarget1.Height);
             Rectangle r2Rect = new Rectangle(0, 0, renderTarget2.Width, renderTarget2.Height);
 

@@ -238,7 +238,6 @@ namespace BorderDash
 
                     // The table starts 30 px left of the column-header origin so names line up
                     // under "Name".
-                    pos.Y -= 0;
                     pos.X -= 30;
                     for (int i = 0; i < entries.Count; i++)
                     {
@@ -393,7 +392,7 @@ namespace BorderDash
         {
             #region Not Loaded Yet
             // High Score hasn't been retrieved yet, so try to load it
-            if ((entries.PlayerName == null))
+            if (entries.PlayerName == null)
             {
                 newHighScore = true;
                 return;

@@ -64,8 +64,6 @@ namespace BorderDash
         /// </summary>
         protected override void LoadContent()
         {
-            GraphicsDevice graphics = base.GraphicsDevice;
-
             titleTexture = Content.Load<Texture2D>(@"Textures\BorderDashRiverTitle");
 
             setSafeAreaTexture = Content.Load<Texture2D>(@"Textures\safeRectHelp");
