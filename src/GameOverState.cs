@@ -96,7 +96,7 @@ using XELibrary4;
             // menu; the landscape keeps scrolling behind.
             if (showCredits) {
                 // They want to close out the credits
-                if (OurGame.input.WasPressed((PlayerIndex?)OurGame.controllingPlayer, Buttons.B, Keys.B, out pi)) {
+                if (OurGame.input.WasPressed(OurGame.controllingPlayer, Buttons.B, Keys.B, out pi)) {
                     showCredits = false;
                 }
 
@@ -115,11 +115,11 @@ using XELibrary4;
                 return;
             }
             
-            if (OurGame.input.WasPressed((PlayerIndex?)OurGame.controllingPlayer, Buttons.Y, Keys.Y, out pi)) {
+            if (OurGame.input.WasPressed(OurGame.controllingPlayer, Buttons.Y, Keys.Y, out pi)) {
                 showCredits = true;
             }
-            if (OurGame.input.WasPressed((PlayerIndex?)OurGame.controllingPlayer, Buttons.B, Keys.B, out pi)
-                || OurGame.input.WasPressed((PlayerIndex?)OurGame.controllingPlayer, Buttons.A, Keys.A, out pi)) {
+            if (OurGame.input.WasPressed(OurGame.controllingPlayer, Buttons.B, Keys.B, out pi)
+                || OurGame.input.WasPressed(OurGame.controllingPlayer, Buttons.A, Keys.A, out pi)) {
                 GameManager.ChangeState(OurGame.MainMenuState.Value, OurGame.controllingPlayer);
             }
 

@@ -167,7 +167,7 @@ using Microsoft.Xna.Framework.Graphics;
             game.GraphicsDevice.Clear(Color.Transparent);
 
             // Set texture to renderTarget1 (which stores the horizontal pass)
-            outputTexture = (Texture2D) renderTarget1;
+            outputTexture = renderTarget1;
 
             // Set shader parameters for extracting vertical samples
             effect.Parameters["colorMapTexture"].SetValue(outputTexture);
@@ -187,7 +187,7 @@ using Microsoft.Xna.Framework.Graphics;
             game.GraphicsDevice.Clear(Color.Transparent);
 
             // Get the vertically-blurred texture
-            outputTexture = (Texture2D) renderTarget2;
+            outputTexture = renderTarget2;
 
             // Return the blurred texture
             return outputTexture;

@@ -297,25 +297,25 @@ namespace BorderDash
                 // are the only items with a value to show.
                 if (selected > 0 && selected < this.menuSelections.Length - 2)
                 {
-                    OurGame.SpriteBatch.DrawString(OurGame.gameFont, "Current Value:", new Vector2((float)(valueXPos - 200), (float)labelYPos), Color.Yellow);
+                    OurGame.SpriteBatch.DrawString(OurGame.gameFont, "Current Value:", new Vector2(valueXPos - 200, labelYPos), Color.Yellow);
                 }
             }
             else
             {
                 if (selected > 0 && selected < this.menuSelections.Length - 3)
                 {
-                    OurGame.SpriteBatch.DrawString(OurGame.gameFont, "Current Value:", new Vector2((float)(valueXPos - 200), (float)labelYPos), Color.Yellow);
+                    OurGame.SpriteBatch.DrawString(OurGame.gameFont, "Current Value:", new Vector2(valueXPos - 200, labelYPos), Color.Yellow);
                 }
             }
 
             // The level is shown as a percentage; a level of 7 displays as 70%.
             if (menuSelections[selected] == "Music Lvl")
             {
-                OurGame.SpriteBatch.DrawString(OurGame.gameFont, (OurGame.musicVolume * 10 + "%"), new Vector2((float)(valueXPos + 75), (float)labelYPos), Color.Yellow);
+                OurGame.SpriteBatch.DrawString(OurGame.gameFont, (OurGame.musicVolume * 10 + "%"), new Vector2(valueXPos + 75, labelYPos), Color.Yellow);
             }
             if (menuSelections[selected] == "Sound LVL")
             {
-                OurGame.SpriteBatch.DrawString(OurGame.gameFont, (OurGame.sfxVolume * 10 + "%"), new Vector2((float)(valueXPos + 75), (float)labelYPos), Color.Yellow);
+                OurGame.SpriteBatch.DrawString(OurGame.gameFont, (OurGame.sfxVolume * 10 + "%"), new Vector2(valueXPos + 75, labelYPos), Color.Yellow);
             }
 
             // display messages if necessary

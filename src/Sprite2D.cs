@@ -313,8 +313,8 @@ namespace BorderDash
         {
             int col = tile % 40;
             int row = tile / 40;
-            float xTexPos = (float)col / 40.0f;
-            float yTexPos = (float)row / 10.0f;
+            float xTexPos = col / 40.0f;
+            float yTexPos = row / 10.0f;
 
             
             // The small insets keep the sampler from bleeding in the neighbouring tile. Vertex 3
@@ -546,7 +546,7 @@ namespace BorderDash
             this.Indices = new int[6];
             setVertexPositions(Position);
             setVertexTextureCoords();
-            int newVal = (int)((float)this.Size * 0.9f);
+            int newVal = (int)(this.Size * 0.9f);
             this.setBoundRectWidthHeight(newVal, newVal);
             Indices[0] = 0;
             Indices[1] = 1;
@@ -622,8 +622,8 @@ namespace BorderDash
             // with a smaller 0.001 inset.
             int col = frameSequence[animType, currentFrame] % 40;
             int row = frameSequence[animType, currentFrame] / 40;
-            float xTexPos = (float)col / 40.0f;
-            float yTexPos = (float)row / 10.0f;
+            float xTexPos = col / 40.0f;
+            float yTexPos = row / 10.0f;
 
             
             Vertices[0].TextureCoordinate = new Vector2(xTexPos+0.001f, yTexPos+0.001f);

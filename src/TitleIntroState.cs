@@ -403,7 +403,7 @@ namespace BorderDash
             else
             {
                 /// get the render target onto the screen
-                OurGame.SpriteBatch.Draw((Texture2D)OurGame.screenTarget, OurGame.safeAreaRect, Color.White);
+                OurGame.SpriteBatch.Draw(OurGame.screenTarget, OurGame.safeAreaRect, Color.White);
             }
 
             OurGame.SpriteBatch.End();
