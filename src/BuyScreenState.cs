@@ -196,13 +196,13 @@ namespace BorderDash
             {
                 // Text is centred horizontally on a fixed 1280-wide screen at a fixed height of
                 // 525.
-                x = 1280 / 2 - OurGame.gameFont.MeasureString("You must be signed into LIVE to purchase the full version.").X / 2;
+                x = OurGame.SCREEN_WIDTH / 2 - OurGame.gameFont.MeasureString("You must be signed into LIVE to purchase the full version.").X / 2;
                 OurGame.SpriteBatch.DrawString(OurGame.gameFont, "You must be signed into LIVE to purchase the full version." ,
                   new Vector2(x, 525), Color.Yellow);
             }
             else if (displayNotAllowed)
             {
-                x = 1280 / 2 - OurGame.gameFont.MeasureString("Your profile is not allowed to purchase content.").X / 2;
+                x = OurGame.SCREEN_WIDTH / 2 - OurGame.gameFont.MeasureString("Your profile is not allowed to purchase content.").X / 2;
                 OurGame.SpriteBatch.DrawString(OurGame.gameFont, "Your profile is not allowed to purchase content.",
                   new Vector2(x, 525), Color.Yellow);
             }

@@ -197,7 +197,7 @@ namespace BorderDash
             OurGame.SpriteBatch.Draw(fadeTexture, Vector2.Zero, new Color(staticColor));
 
             // The message is centred on a fixed 1280x720 screen, not on the viewport.
-            messagePosition = new Vector2(1280 / 2, 720 / 2);
+            messagePosition = new Vector2(OurGame.SCREEN_WIDTH / 2, OurGame.SCREEN_HEIGHT / 2);
 
             switch (fadeCode)
             {

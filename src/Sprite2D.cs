@@ -222,9 +222,9 @@ namespace BorderDash
                                 // clear the tile but add no animation.
                                 if (animBlocks.Count < 2)
                                 {
-                                    // Location is in tiles. Multiplying by 48 gives the pixel
-                                    // position for 48-pixel tiles.
-                                    BreakingBlock b = new BreakingBlock(r.Location * 48, graphics);
+                                    // Location is in tiles. Multiplying by the tile size gives
+                                    // the pixel position.
+                                    BreakingBlock b = new BreakingBlock(r.Location * TileMap.TILE_SIZE, graphics);
                                     animBlocks.Add(b);
                                 }
                                 broke = true;
@@ -234,7 +234,7 @@ namespace BorderDash
                                 map.BuildChunk();
                                 if (animBlocks.Count < 2)
                                 {
-                                    BreakingBlock b = new BreakingBlock(r.Location * 48, graphics);
+                                    BreakingBlock b = new BreakingBlock(r.Location * TileMap.TILE_SIZE, graphics);
                                     animBlocks.Add(b);
                                 }
                                 // x in 0..99 maps to num as follows: 91..99 gives 3 (9%), 41..90
@@ -257,7 +257,7 @@ namespace BorderDash
                                 // Launches the pickup upward. Its lighter 0.8 gravity brings it
                                 // back down in an arc.
                                 p.velocity.Y = -15;
-                                p.Position = r.Location*48;
+                                p.Position = r.Location*TileMap.TILE_SIZE;
                                 pickUps.Add(p);
                                 broke = true;
                                 break;
