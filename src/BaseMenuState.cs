@@ -164,7 +164,7 @@ namespace BorderDash
         {
             GraphicsDevice.SetRenderTarget(OurGame.screenTarget);
 
-            Vector2 split = new Vector2(300, 300);
+            Vector2 itemPosition = new Vector2(300, 300);
 
             OurGame.SpriteBatch.Begin();
             OurGame.SpriteBatch.Draw(texture, Vector2.Zero, Color.White);
@@ -175,8 +175,8 @@ namespace BorderDash
                 {
                     // Offsets accumulate per item, so each later entry is pushed further left
                     // while entering and further down while leaving.
-                    split += new Vector2(-enterChangeTimer, exitChangeTimer);
-                    DrawMenuItem(gameTime, ref split, i, Entries[i]);
+                    itemPosition += new Vector2(-enterChangeTimer, exitChangeTimer);
+                    DrawMenuItem(gameTime, ref itemPosition, i, Entries[i]);
                 }
             }
             if (toggle == true)

@@ -33,7 +33,7 @@ namespace BorderDash
 
         #endregion
 
-        #region  (Public Properties) PublicProperties
+        #region Public Properties
 
         public Color Color
         {

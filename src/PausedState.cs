@@ -251,7 +251,7 @@ namespace BorderDash
 
             // scaleValue grows by 10 degrees each draw, so the highlighted item's scale swings
             // between 1.05 and 1.45 about every 36 frames.
-            float vertShift = 1.25f + 0.2f * (float)Math.Sin(MathHelper.ToRadians(this.scaleValue += 10));
+            float selectedScale = 1.25f + 0.2f * (float)Math.Sin(MathHelper.ToRadians(this.scaleValue += 10));
 
             // This state does not clear the screen, so the half-transparent black texture darkens
             // whatever was drawn before it.
@@ -267,22 +267,22 @@ namespace BorderDash
             {
                 float scale;
                 Color color;
-                float rotation;
+                float layerDepth;
 
                 if (i == selected)
                 {
-                    scale = vertShift;
+                    scale = selectedScale;
                     color = Color.Yellow;
-                    rotation = 1;
+                    layerDepth = 1;
                 }
                 else
                 {
                     scale = 1.0f;
                     color = Color.Red;
-                    rotation = 0;
+                    layerDepth = 0;
                 }
 
-                OurGame.SpriteBatch.DrawString(OurGame.gameFont, this.menuSelections[i], menuOffsetsAdvanced, color, 0, Vector2.Zero, scale, SpriteEffects.None, rotation);
+                OurGame.SpriteBatch.DrawString(OurGame.gameFont, this.menuSelections[i], menuOffsetsAdvanced, color, 0, Vector2.Zero, scale, SpriteEffects.None, layerDepth);
 
                 menuOffsetsAdvanced.Y += 40;
             }

@@ -29,7 +29,7 @@ namespace BorderDash
         bool helpState, alsoAvailableState, setSafeAreaState;
         Rectangle previousRect;
         int prefsTimer = 30;
-        int prefsTimer1 = 900; //sets the max time they can try to load the preferences
+        int prefsLoadTimeout = 900; //sets the max time they can try to load the preferences
         bool gameFlash, gameFlashFast;
 
         /// <summary>
@@ -313,14 +313,14 @@ namespace BorderDash
             // check to see if we need to update the prefs loaded marker
             if (!OurGame.prefsLoaded)
             {
-                // prefsTimer1 starts at 900 and counts down once per Draw; when it reaches zero
+                // prefsLoadTimeout starts at 900 and counts down once per Draw; when it reaches zero
                 // the load is treated as finished, so a stuck or absent storage device cannot hold
                 // the title screen forever.
-                if (this.prefsTimer1 > 0)
+                if (this.prefsLoadTimeout > 0)
                 {
-                    this.prefsTimer1--;
+                    this.prefsLoadTimeout--;
 
-                    if (this.prefsTimer1 <= 0)
+                    if (this.prefsLoadTimeout <= 0)
                     {
                         OurGame.prefsLoaded = true;
                         OurGame.prefsAreLoading = false;
