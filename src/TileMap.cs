@@ -88,8 +88,8 @@ namespace BorderDash
 
                     // Same quad layout and atlas lookup as Sprite2D: 0 top-left, 1 bottom-right,
                     // 2 bottom-left, 3 top-right.
-                    float u = tile % 40 / 40.0f;
-                    float v = tile / 40 / 10.0f;
+                    float u = (tile % 40) / 40.0f;
+                    float v = (tile / 40) / 10.0f;
                     int first = vertices.Count;
                     vertices.Add(new VertexPositionTexture(new Vector3(r.Left, r.Top, 0), new Vector2(u, v)));
                     vertices.Add(new VertexPositionTexture(new Vector3(r.Right, r.Bottom, 0), new Vector2(u + 0.025f, v + 0.1f)));
